@@ -8,6 +8,7 @@ internal partial class CCertificateLister_DotNet
     private static string s_cryptoProvider = "eToken Base Cryptographic Provider";
     private static string s_UID_OID = "OID.0.9.2342.19200300.100.1.1";
     private static string s_UID = "uid";
+    private static string s_UID_USERID = "userId";
     private static string s_CN_OID = "CN";
         
     public static unsafe X509Certificate2 findCertificateBySubject(char* certSubject)
@@ -82,7 +83,7 @@ internal partial class CCertificateLister_DotNet
                 bUIDFound = true;
                 rUID = strSubList[1];
             }
-            else if (s_UID == strSubList[0].Trim())
+            else if (s_UID == strSubList[0].Trim() || s_UID_USERID == strSubList[0].Trim())
             {
                 bUIDFound = true;
                 rUID = strSubList[1];
@@ -101,6 +102,11 @@ internal partial class CCertificateLister_DotNet
         return true;
 
         return false;
+    }
+
+    private static void getCertificatesFromStore(X509Store store, ref X509Certificate2Collection x509Col)
+    {
+        x509Col.AddRange(store.Certificates);
     }
 
 }
