@@ -49,7 +49,7 @@ internal partial class CCertificateLister_DotNet
         foreach (X509Certificate2 x509 in x509Col)
         {
             string wUID = new string(wstrUID);
-            if (getUIDAndCN(x509, ref UID, ref cn) == true)
+            if (getUIDAndCN(x509, ref UID, ref cn))
             {
                 if (UID == wUID)
                 {
