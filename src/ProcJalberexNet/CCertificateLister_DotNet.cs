@@ -9,7 +9,7 @@ internal partial class CCertificateLister_DotNet
     private static string s_UID_OID = "OID.0.9.2342.19200300.100.1.1";
     private static string s_UID = "uid";
     private static string s_UID_USERID = "userId";
-    private static string s_CN_OID = "CN";
+    private static string s_CN = "CN";
         
     public static unsafe X509Certificate2 findCertificateBySubject(char* certSubject)
     {
@@ -88,7 +88,7 @@ internal partial class CCertificateLister_DotNet
                 bUIDFound = true;
                 rUID = strSubList[1];
             }
-            if (s_CN_OID == strSubList[0].Trim())
+            if (s_CN == strSubList[0].Trim())
             {
                 bCNFound = true;
                 rCN = strSubList[1];
